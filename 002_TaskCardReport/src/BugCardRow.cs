@@ -1,5 +1,4 @@
 using Microsoft.TeamFoundation.WorkItemTracking;
-using Microsoft.TeamFoundation.WorkItemTracking.Common;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 
 namespace TaskCardReport

@@ -172,17 +172,17 @@ namespace WpfControlLibrary
 			switch (type)
 			{
 				case QueryTypes.MyQ:
-					return DisplayImage.GetImageSource(Resources.MyQ);
+					return DisplayImage.GetImageSource(Properties.Resources.MyQ);
 				case QueryTypes.TeamQ:
-					return DisplayImage.GetImageSource(Resources.TeamQ);
+					return DisplayImage.GetImageSource(Properties.Resources.TeamQ);
 				case QueryTypes.Folder:
-					return DisplayImage.GetImageSource(Resources.Folder);
+					return DisplayImage.GetImageSource(Properties.Resources.Folder);
 				case QueryTypes.FView:
-					return DisplayImage.GetImageSource(Resources.FView);
+					return DisplayImage.GetImageSource(Properties.Resources.FView);
 				case QueryTypes.DView:
-					return DisplayImage.GetImageSource(Resources.DView);
+					return DisplayImage.GetImageSource(Properties.Resources.DView);
 				case QueryTypes.HView:
-					return DisplayImage.GetImageSource(Resources.HView);
+					return DisplayImage.GetImageSource(Properties.Resources.HView);
 				// None has no image, so those items show text only.
 				default:
 					return null;

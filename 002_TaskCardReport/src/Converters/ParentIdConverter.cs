@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using Microsoft.TeamFoundation.WorkItemTracking.Common;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 
 namespace TaskCardReport.Converters
