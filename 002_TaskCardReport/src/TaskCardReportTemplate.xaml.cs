@@ -7,14 +7,23 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using Microsoft.TeamFoundation.WorkItemTracking;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
+using WorkItemReportInterface;
 
 namespace TaskCardReport
 {
-    public partial class TaskCardReportTemplate : ReportingFramework.Report
+    public partial class TaskCardReportTemplate : ReportingFramework.Report, IWorkItemReport
     {
         public TaskCardReportTemplate()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// One constant string, so that ReportSelectPopup finds the report by reference.
+        /// </summary>
+        public string Description
+        {
+            get { return "Task cards"; }
         }
 
         /// <summary>
