@@ -161,11 +161,11 @@ namespace TeamFoundationServer2010Services
             // the result is an empty string.
             if (workItem.Fields.Contains(descriptionKey))
             {
-                return workItem.Fields[descriptionKey].Value.ToString();
+                return Convert.ToString(workItem.Fields[descriptionKey].Value);
             }
             if (workItem.Fields.Contains(descriptionHtmlKey))
             {
-                var value = workItem.Fields[descriptionHtmlKey].Value.ToString();
+                var value = Convert.ToString(workItem.Fields[descriptionHtmlKey].Value);
                 return HtmlRemoval.StripTagsRegex(value);
             }
             return string.Empty;
