@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using WpfControlLibrary.Properties;
 
 namespace WpfControlLibrary
 {
@@ -41,37 +40,37 @@ namespace WpfControlLibrary
 			BuildQueryHierarchy(queryHierarchy, project);
 		}
 
-		private void BuildQueryHierarchy(QueryHierarchy QueryHierarchy, String project)
+		private void BuildQueryHierarchy(QueryHierarchy queryHierarchy, String project)
 		{
 			var root = new TreeViewItem { IsExpanded = true, Header = project };
 
-			foreach (QueryFolder query in QueryHierarchy)
+			foreach (QueryFolder folder in queryHierarchy)
 			{
-				DefineFolder(query, root);
+				DefineFolder(folder, root);
 			}
 
 			Queries.Items.Add(root);
 		}
 
-		private void DefineFolder(QueryFolder query, TreeViewItem father)
+		private void DefineFolder(QueryFolder folder, TreeViewItem father)
 		{
 			var branch = new TreeViewItem { IsExpanded = true };
 
 			var type = QueryTypes.Folder;
-			if (query.IsPersonal)
+			if (folder.IsPersonal)
 			{
 				type = QueryTypes.MyQ;
 			}
-			else if (query.Name == "Team Queries")
+			else if (folder.Name == "Team Queries")
 			{
 				type = QueryTypes.TeamQ;
 			}
 
-			branch.Header = CreateTreeItem(query.Name, type);
+			branch.Header = CreateTreeItem(folder.Name, type);
 
 			father.Items.Add(branch);
 
-			foreach (QueryItem item in query)
+			foreach (QueryItem item in folder)
 			{
 				// Only items whose exact type is QueryFolder recurse; every other item is cast to
 				// QueryDefinition.
@@ -105,7 +104,7 @@ namespace WpfControlLibrary
 			return stackPanel;
 		}
 
-		private void DefineQuery(QueryDefinition query, TreeViewItem QueryFolder)
+		private void DefineQuery(QueryDefinition query, TreeViewItem father)
 		{
 			var branch = new TreeViewItem { IsExpanded = true };
 
@@ -136,18 +135,18 @@ namespace WpfControlLibrary
 			// folders.
 			branch.Tag = query;
 
-			QueryFolder.Items.Add(branch);
+			father.Items.Add(branch);
 		}
 
 		private void OnTreeViewSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-			var tVSource = (TreeView)sender;
+			var treeView = (TreeView)sender;
 
 			// Selecting a folder or the root raises the event with an empty string rather than
 			// skipping it.
 			var queryText = String.Empty;
 
-			var selectedNode = ((TreeViewItem)tVSource.SelectedItem);
+			var selectedNode = (TreeViewItem)treeView.SelectedItem;
 
 			if (selectedNode != null)
 			{
