@@ -137,7 +137,7 @@ namespace TaskCardCreator {
             }
             progress.Visibility = Visibility.Collapsed;
             if (pendingRequest != string.Empty) {
-                QueriesSelectionChanged((string)pendingRequest.Clone());
+                QueriesSelectionChanged(pendingRequest);
                 // Cleared after the call so the new load does not see its own request as still
                 // pending.
                 pendingRequest = string.Empty;

@@ -184,7 +184,7 @@ namespace TaskCardCreator
                 // Relaunching before clearing works because IsBusy is already false when
                 // RunWorkerCompleted runs. Only the newest choice is kept, and an empty query
                 // string chosen during a load is never queued, since empty means nothing pending.
-                this.queries_SelectionChanged((string)this.pendingRequest.Clone());
+                this.queries_SelectionChanged(this.pendingRequest);
                 this.pendingRequest = string.Empty;
             }
         }
